@@ -1,0 +1,34 @@
+namespace ValteMex.Sftp.Shared.HashGenerators
+{
+    public class HashValidator : IHashValidator
+    {
+        private readonly IHashGeneratorFactory hashGeneratorFactory;
+
+        public HashValidator(IHashGeneratorFactory hashGeneratorFactory)
+        {
+            this.hashGeneratorFactory = hashGeneratorFactory;
+        }
+
+        public PasswordHash GenerateHash(string password)
+        {
+            var generator = hashGeneratorFactory.CreateHashGenerator(HashType.Sha512);
+            var salt = generator.CreateSalt();
+
+            return new PasswordHash
+            {
+                Hash = generator.ComputeHash(password, salt),
+                Salt = salt
+            };
+        }
+
+        public bool ValidatePassword(string password, PasswordHash passwordHash)
+        {
+            if (string.IsNullOrEmpty(passwordHash.Salt))
+            {
+                return hashGeneratorFactory.CreateHashGenerator(HashType.Legacy).Validate(password, passwordHash.Hash, null);
+            }
+
+            return hashGeneratorFactory.CreateHashGenerator(HashType.Sha512).Validate(password, passwordHash.Hash, passwordHash.Salt);
+        }
+    }
+}

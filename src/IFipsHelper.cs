@@ -1,0 +1,7 @@
+namespace ValteMex.Sftp.Shared
+{
+    public interface IFipsHelper
+    {
+        bool IsFipsEnabled(SftpServerSettings settings);
+    }
+}

@@ -1,0 +1,8 @@
+namespace ValteMex.Sftp.Shared
+{
+    public interface IRegistryHelper
+    {
+        void SetSecurityPolicyAppliedFlag();
+        bool IsSecurityPolicyApplied();
+    }
+}

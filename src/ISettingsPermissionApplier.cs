@@ -1,0 +1,7 @@
+namespace ValteMex.Sftp.Shared
+{
+    public interface ISettingsPermissionApplier
+    {
+        void Apply(string filePath);
+    }
+}

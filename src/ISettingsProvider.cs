@@ -1,0 +1,9 @@
+namespace ValteMex.Sftp.Shared
+{
+    public interface ISettingsProvider
+    {
+        SftpServerSettings ReadSettings();
+
+        void WriteSettings(SftpServerSettings settings);
+    }
+}
