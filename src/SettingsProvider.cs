@@ -316,6 +316,7 @@ namespace ValteMex.Sftp.Shared
 
             // The encoding argument is null, so the file is written as UTF-8 with no declaration.
             // Any existing file is truncated.
+            Directory.CreateDirectory(Path.GetDirectoryName(filename));
             using (var writer = new XmlTextWriter(filename, null))
             {
                 writer.Formatting = Formatting.Indented;

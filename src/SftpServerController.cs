@@ -41,7 +41,23 @@ namespace ValteMex.Sftp.Shared
 
         // Convenience method
         [ComVisible(false)]
-        public List<IPAddress> BoundAddresses =>  new List<IPAddress>();
+        public List<IPAddress> BoundAddresses
+        {
+            get
+            {
+                var retVal = new List<IPAddress>();
+
+                foreach (var address in GetSettings().BindingAddresses ?? new string[0])
+                {
+                    if (IPAddress.TryParse((address ?? String.Empty).Trim(), out var ipAddr))
+                    {
+                        retVal.Add(ipAddr);
+                    }
+                }
+
+                return retVal;
+            }
+        }
 
         public String[] BoundAddressStrings
         {

@@ -142,9 +142,7 @@ namespace ValteMex.Sftp.Shared
                     }
                 }
                 
-                // The untrimmed text is parsed, so a plain address with surrounding spaces can
-                // fail here.
-                if (!IPAddress.TryParse(address, out _))
+                if (!IPAddress.TryParse(address.Trim(), out _))
                 {
                     return false;
                 }
