@@ -314,9 +314,9 @@ namespace ValteMex.Sftp.Shared
             var filename = sftpConstants.GetFullPathToSettings();
             logger.Info("Saving SCP settings to " + filename);
 
+            Directory.CreateDirectory(Path.GetDirectoryName(filename));
             // The encoding argument is null, so the file is written as UTF-8 with no declaration.
             // Any existing file is truncated.
-            Directory.CreateDirectory(Path.GetDirectoryName(filename));
             using (var writer = new XmlTextWriter(filename, null))
             {
                 writer.Formatting = Formatting.Indented;
