@@ -207,6 +207,14 @@ namespace ValteMex.Sftp.Shared
             }
             catch (Exception)
             {
+                // A partial install is undone before false is returned.
+                try
+                {
+                    installer.Rollback(savedState);
+                }
+                catch (Exception)
+                {
+                }
                 return false;
             }
 

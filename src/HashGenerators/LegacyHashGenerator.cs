@@ -13,9 +13,11 @@ namespace ValteMex.Sftp.Shared.HashGenerators
 
         public string ComputeHash(string password, string salt)
         {
-            SHA1CryptoServiceProvider sha = new SHA1CryptoServiceProvider();
-            byte[] passBytes = Encoding.UTF8.GetBytes(password ?? "");
-            return Convert.ToBase64String(sha.ComputeHash(passBytes));
+            using (SHA1CryptoServiceProvider sha = new SHA1CryptoServiceProvider())
+            {
+                byte[] passBytes = Encoding.UTF8.GetBytes(password ?? "");
+                return Convert.ToBase64String(sha.ComputeHash(passBytes));
+            }
         }
 
         public bool Validate(string enteredData, string storedHash, string salt)

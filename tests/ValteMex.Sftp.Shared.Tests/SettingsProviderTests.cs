@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Xml;
 using Xunit;
 
 namespace ValteMex.Sftp.Shared.Tests
@@ -136,6 +137,33 @@ namespace ValteMex.Sftp.Shared.Tests
             this.constants.WriteSettingsXml("<Users><user username=\"bob\"> " + hash + " </user></Users>");
 
             var users = this.controller.GetSettings().Users;
+
+            Assert.True(users.Validate("bob", "old-password"));
+            Assert.False(users.Validate("bob", "other"));
+        }
+
+        [Fact]
+        public void SaltedHashIsStretchedAndASinglePassHashStillValidates()
+        {
+            var users = new SftpUsers();
+            users.Add("alice", "secret");
+            this.controller.SetSettings(new SftpServerSettings { RootDirectory = this.constants.Folder, Users = users });
+            var doc = new XmlDocument();
+            doc.Load(this.constants.GetFullPathToSettings());
+            var user = (XmlElement)doc.SelectSingleNode("Settings/Users/user");
+            using (var pbkdf2 = new Rfc2898DeriveBytes("secret", Encoding.UTF8.GetBytes(user.GetAttribute("salt")), 210000, HashAlgorithmName.SHA512))
+            {
+                Assert.Equal(Convert.ToBase64String(pbkdf2.GetBytes(64)), user.InnerText.Trim());
+            }
+
+            string hash;
+            using (var sha512 = SHA512.Create())
+            {
+                hash = Convert.ToBase64String(sha512.ComputeHash(Encoding.UTF8.GetBytes("c2FsdA==old-password")));
+            }
+            this.constants.WriteSettingsXml("<Users><user username=\"bob\" salt=\"c2FsdA==\">" + hash + "</user></Users>");
+
+            users = this.controller.GetSettings().Users;
 
             Assert.True(users.Validate("bob", "old-password"));
             Assert.False(users.Validate("bob", "other"));
