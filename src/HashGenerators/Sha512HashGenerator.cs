@@ -29,7 +29,7 @@ namespace ValteMex.Sftp.Shared.HashGenerators
         public bool Validate(string enteredData, string storedHash, string salt)
         {
             // Hashes saved before key stretching are one SHA-512 pass over salt and password.
-            return ComputeHash(enteredData, salt).Equals(storedHash) || ComputeSinglePassHash(enteredData, salt).Equals(storedHash);
+            return ComputeSinglePassHash(enteredData, salt).Equals(storedHash) || ComputeHash(enteredData, salt).Equals(storedHash);
         }
 
         private static string ComputeSinglePassHash(string password, string salt)
