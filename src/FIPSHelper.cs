@@ -4,7 +4,7 @@ namespace ValteMex.Sftp.Shared
 {
     public sealed class FIPSHelper : IFipsHelper
     {
-        #region IFIPSHelper Members
+        #region IFipsHelper Members
 
         /// <summary>
         /// Reflects the machine-wide FIPS policy that the .NET runtime reads.

@@ -107,13 +107,13 @@ namespace ValteMex.Sftp.Shared
                 try
                 {
                     // IsInstalled is checked first, because Status throws for a missing service.
-                    using (var c = new ServiceController(SftpConstants.SERVER_NAME))
+                    using (var serviceController = new ServiceController(SftpConstants.SERVER_NAME))
                     {
                         if (!IsInstalled)
                         {
                             return false;
                         }
-                        return c.Status == ServiceControllerStatus.Running;
+                        return serviceController.Status == ServiceControllerStatus.Running;
                     }
                 }
                 catch (Exception)

@@ -34,10 +34,10 @@ namespace ValteMex.Sftp.Shared.HashGenerators
 
         private static string ComputeSinglePassHash(string password, string salt)
         {
-            using (SHA512Cng cngCsp = new SHA512Cng())
+            using (SHA512Cng sha512 = new SHA512Cng())
             {
                 byte[] passBytes = Encoding.UTF8.GetBytes(salt + password);
-                return Convert.ToBase64String(cngCsp.ComputeHash(passBytes));
+                return Convert.ToBase64String(sha512.ComputeHash(passBytes));
             }
         }
     }
