@@ -40,7 +40,7 @@ namespace ValteMex.Sftp.Shared
         public const string SERVICE_EXE_NAME = "ValteMexSftpServer.exe";
 
         /// <summary>
-        /// Ten fixed ports, 27042 to 27050 inclusive of 27051.
+        /// Ten fixed ports, 27042 to 27051.
         /// </summary>
         public static readonly ushort[] CHANNEL_NUMS = {27042, 27043, 27044, 27045, 27046,
                                                    27047, 27048, 27049, 27050, 27051};
